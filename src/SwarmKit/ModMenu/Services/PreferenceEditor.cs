@@ -45,6 +45,22 @@ namespace SwarmKit.ModMenu.Services
         /// </summary>
         private readonly string? _categoryId;
 
+        /// <summary>
+        /// Lit le type du parametre et les indications du mod (choix, pas, plage, groupe), puis
+        /// en deduit la nature de l'editeur.
+        /// </summary>
+        public PreferenceEditor(MelonPreferences_Entry entry, string? categoryId)
+        {
+            _entry = entry;
+            _categoryId = categoryId;
+            _type = SafeType(entry);
+            _choices = ModOptionAttributes.FindChoices(entry);
+            _step = ModOptionAttributes.FindStep(entry);
+            _range = ModOptionAttributes.FindRange(entry);
+            Group = ModOptionAttributes.FindGroup(entry);
+            Kind = Classify(_type, entry, _choices, _range != null);
+        }
+
         /// <summary>L'entree d'origine.</summary>
         public MelonPreferences_Entry Entry => _entry;
 
