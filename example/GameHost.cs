@@ -107,8 +107,10 @@ namespace SwarmKit.Host
             {
                 case "click":
                     string target = string.Join(" ", args);
+                    // A text matches whatever the spaces between its words.
                     Button button = (int.TryParse(target, out int number) ? Control(number) as Button : null)
-                        ?? _controls.OfType<Button>().FirstOrDefault(b => string.Equals(Label(b), target, StringComparison.OrdinalIgnoreCase));
+                        ?? _controls.OfType<Button>().FirstOrDefault(b => string.Equals(
+                            string.Join(" ", Label(b).Split(' ', StringSplitOptions.RemoveEmptyEntries)), target, StringComparison.OrdinalIgnoreCase));
                     if (button == null)
                     {
                         return $"no button {target}";

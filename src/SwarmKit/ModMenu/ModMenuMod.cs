@@ -46,13 +46,14 @@ namespace SwarmKit.ModMenu
 
         protected override void OnModUpdate()
         {
-            _window?.Tick();
             // F9 toggles only when the setting is on and the window is not capturing input; a null
-            // window lets the key through so Toggle can try to build it.
+            // window lets the key through so Toggle can try to build it. The window ticks after this
+            // test, so an F9 that ends a capture is bound without also toggling.
             if ((_openWithKey?.Value ?? false) && UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.F9) && _window?.IsCapturing != true)
             {
                 Toggle();
             }
+            _window?.Tick();
             if (_button != null)
             {
                 // Copied every frame so a change to the setting takes effect without a restart.
