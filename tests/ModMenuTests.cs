@@ -175,9 +175,9 @@ namespace SwarmKit.ModMenu.Tests
             Frame($"click {ControlAfter("Muted")}");
             Assert.True(sound.Muted.Value);
             Assert.Contains("Unsaved changes.", Lines);
-            Frame($"set {ControlAfter("Volume")} 0.6");
-            Assert.Equal(0.5f, sound.Volume.Value);
-            Assert.Contains("50 %", Lines);
+            Frame($"set {ControlAfter("Volume")} 0.9");
+            Assert.Equal(1f, sound.Volume.Value);
+            Assert.Contains("100 %", Lines);
             Frame($"click {ControlAfter("Voices", 2)}");
             Assert.Equal(9, sound.Voices.Value);
             Frame($"click {ControlAfter("Quality", 2)}");
@@ -193,8 +193,9 @@ namespace SwarmKit.ModMenu.Tests
             Start("English", sound);
             Frame("click Mods");
 
-            Frame($"click {ControlAfter("MuteKey")}");
+            Frame($"F6 click {ControlAfter("MuteKey")}");
             Assert.Contains("Press a key…  (Esc: cancel)", _screen);
+            Assert.Equal(KeyCode.M, sound.MuteKey.Value);
             Frame("F5");
             Assert.Equal(KeyCode.F5, sound.MuteKey.Value);
             Assert.Contains("Key bound: F5.", Lines);
