@@ -1,7 +1,7 @@
 /*
  * Wires the Mods screen into the mod's lifecycle: settings are created at initialization, then
- * translations, window and button are built once the game is ready, and every update ticks the
- * window, handles F9 and refreshes the button. The window is built lazily, and Toggle builds it
+ * translations, window and button are built once the game is ready, and every update handles F9,
+ * ticks the window and refreshes the button. The window is built lazily, and Toggle builds it
  * again if an earlier attempt failed; the button calls Toggle on click. Both builders log a
  * failure and leave their field null, which every later use tolerates. Dispose releases the button
  * before the window.
