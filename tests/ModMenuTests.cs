@@ -187,7 +187,7 @@ namespace SwarmKit.ModMenu.Tests
         }
 
         [Fact]
-        public void KeyBinding_BindsTheNextKeyAndEscapeCancels()
+        public void KeyBinding_BindsTheNextKeyAndEscapeOrClosingCancels()
         {
             var sound = Mod<SoundMod>("Sound");
             Start("English", sound);
@@ -205,6 +205,13 @@ namespace SwarmKit.ModMenu.Tests
             Assert.Equal("G", sound.BindPush.Value);
             Frame($"click {ControlAfter("BindPush")}");
             Frame("Escape");
+            Assert.Equal("G", sound.BindPush.Value);
+            Assert.Contains("Binding cancelled.", Lines);
+
+            Frame($"click {ControlAfter("BindPush")}");
+            Frame("click Close");
+            Frame("H");
+            Frame("F9");
             Assert.Equal("G", sound.BindPush.Value);
             Assert.Contains("Binding cancelled.", Lines);
         }
@@ -423,7 +430,8 @@ namespace SwarmKit.ModMenu.Tests
         {
             var sound = Mod<SoundMod>("Sound");
             var rules = Mod<RulesMod>("Rules");
-            Start("English", sound, rules);
+            // The optional mod's missing assembly costs the others none of their declarations.
+            Start("English", sound, rules, Mod<OptionalMod>("Optional"));
             var refused = new PreferenceEditor(rules.Refused, Page);
 
             Assert.Equal(EditorKind.Number, refused.Kind);

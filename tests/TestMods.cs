@@ -95,6 +95,12 @@ namespace SwarmKit.ModMenu.Tests
     {
     }
 
+    /// <summary>A mod holding a type of an optional assembly that is not there when it runs.</summary>
+    public sealed class OptionalMod : MelonMod
+    {
+        public Optional.Extra Extra;
+    }
+
     /// <summary>Settings for the editors' rules, with declarations that are refused.</summary>
     public sealed class RulesMod : MelonMod
     {

@@ -76,9 +76,11 @@ public sealed class ModMenuWindow : IDisposable
         get => _root != null && _root.activeSelf;
         set
         {
-            // Setting the value before Build does nothing; making the window visible reloads it,
-            // so the list and texts match the current registry and language.
+            // Setting the value before Build does nothing; hiding the window cancels a pending key
+            // capture, and making it visible reloads it, so the list and texts match the current
+            // registry and language.
             if (_root == null) return;
+            if (!value && _capturing != null) EndCapture(ModText.Pick("Affectation annulée.", "Binding cancelled."));
             _root.SetActive(value);
             if (value) Reload();
         }
@@ -570,6 +572,8 @@ public sealed class ModMenuWindow : IDisposable
         _settings = null;
         _items.Clear();
         _refreshers.Clear();
+        _fixedTexts.Clear();
+        _capturing = null;
     }
 
     private static void SetHeight(GameObject target, float height)

@@ -267,11 +267,11 @@ namespace SwarmKit.ModMenu.Services
                 foreach (Type type in SafeTypes(assembly))
                 {
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Static | binding))
-                        if (HoldsEntry(field.FieldType)) yield return (field, null);
+                        if (HoldsEntry(field)) yield return (field, null);
                     // Only readable, non-indexed properties qualify because BuildIndex calls
                     // GetValue without index arguments.
                     foreach (PropertyInfo property in type.GetProperties(BindingFlags.Static | binding))
-                        if (HoldsEntry(property.PropertyType) && property.CanRead
+                        if (HoldsEntry(property) && property.CanRead
                             && property.GetIndexParameters().Length == 0)
                             yield return (property, null);
 
@@ -280,9 +280,9 @@ namespace SwarmKit.ModMenu.Services
                     if (type == melonType)
                     {
                         foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | binding))
-                            if (HoldsEntry(field.FieldType)) yield return (field, melon);
+                            if (HoldsEntry(field)) yield return (field, melon);
                         foreach (PropertyInfo property in type.GetProperties(BindingFlags.Instance | binding))
-                            if (HoldsEntry(property.PropertyType) && property.CanRead
+                            if (HoldsEntry(property) && property.CanRead
                                 && property.GetIndexParameters().Length == 0)
                                 yield return (property, melon);
                     }
@@ -290,8 +290,22 @@ namespace SwarmKit.ModMenu.Services
             }
         }
 
-        private static bool HoldsEntry(Type type)
-            => typeof(MelonPreferences_Entry).IsAssignableFrom(type);
+        /// <summary>
+        /// A member whose type cannot be loaded, such as one from a missing optional assembly,
+        /// holds no entry, so it is skipped without stopping the scan.
+        /// </summary>
+        private static bool HoldsEntry(MemberInfo member)
+        {
+            try
+            {
+                return typeof(MelonPreferences_Entry).IsAssignableFrom(
+                    member is FieldInfo field ? field.FieldType : ((PropertyInfo)member).PropertyType);
+            }
+            catch
+            {
+                return false;
+            }
+        }
 
         /// <summary>
         /// Allowed values as text.

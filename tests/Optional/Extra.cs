@@ -1,0 +1,6 @@
+namespace Optional
+{
+    public sealed class Extra
+    {
+    }
+}
