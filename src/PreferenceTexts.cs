@@ -23,7 +23,7 @@ internal static class PreferenceTexts
     /// <param name="entries">Nom français, nom et description dans les autres langues, par paramètre.</param>
     /// <param name="groups">Nom français et libellé dans les autres langues, par groupe.</param>
     public static void Register(MelonPreferences_Category category, string english,
-        IReadOnlyDictionary<string, (string Essence, string English, string Description)> entries,
+        IReadOnlyDictionary<string, (string French, string English, string Description)> entries,
         IReadOnlyDictionary<string, string> groups = null)
     {
         try
@@ -45,28 +45,28 @@ internal static class PreferenceTexts
             // Groupes : nom français (clef) et libellé des autres langues.
             foreach (KeyValuePair<string, string> group in groups ?? new Dictionary<string, string>())
             {
-                (string essence, string other) = group;
+                (string french, string other) = group;
                 // The group key is the French name itself, so two groups with the same French name
                 // share one term.
-                Add(prefix + "/Group/" + essence, essence, other, ref source);
+                Add(prefix + "/Group/" + french, french, other, source);
             }
 
             // Paramètres : nom · description.
             foreach (MelonPreferences_Entry entry in category.Entries)
             {
                 // Entries without text in the dictionary get no terms at all.
-                if (!entries.TryGetValue(entry.Identifier, out (string Essence, string English, string Description) text))
+                if (!entries.TryGetValue(entry.Identifier, out (string French, string English, string Description) text))
                 {
                     continue;
                 }
-                Add(prefix + "/" + entry.Identifier + "/Name", text.Essence, text.English, ref source);
+                Add(prefix + "/" + entry.Identifier + "/Name", text.French, text.English, source);
                 // The French description is the entry's own description (empty if null); other
                 // languages get the dictionary's description.
-                Add(prefix + "/" + entry.Identifier + "/Description", entry.Description ?? "", text.Description, ref source);
+                Add(prefix + "/" + entry.Identifier + "/Description", entry.Description ?? "", text.Description, source);
             }
 
             // Written last because this term's presence is what the early return tests.
-            Add(prefix + "/Name", category.DisplayName ?? category.Identifier, english, ref source);
+            Add(prefix + "/Name", category.DisplayName ?? category.Identifier, english, source);
         }
         catch (Exception ex)
         {
@@ -75,7 +75,7 @@ internal static class PreferenceTexts
     }
 
     /// <summary>Ajoute le terme s'il manque : texte français pour le français, l'autre texte pour les autres langues.</summary>
-    private static void Add(string term, string french, string other, ref LanguageSourceData source)
+    private static void Add(string term, string french, string other, LanguageSourceData source)
     {
         // Skipping existing terms leaves current translations untouched and lets an interrupted
         // registration be repeated.

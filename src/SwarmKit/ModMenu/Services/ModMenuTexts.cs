@@ -23,7 +23,7 @@ namespace SwarmKit.ModMenu.Services
         /// <summary>
         /// Nom français, nom anglais et description anglaise de chaque paramètre.
         /// </summary>
-        private static readonly Dictionary<string, (string Essence, string English, string Description)> Entries = new()
+        private static readonly Dictionary<string, (string French, string English, string Description)> Entries = new()
         {
             ["OpenWithF9"] = ("Ouvrir avec F9", "Open with F9", "Open the Mods screen with the F9 key, in addition to the button."),
             ["ButtonAlwaysVisible"] = ("Bouton toujours visible", "Button always visible",
