@@ -277,14 +277,13 @@ public sealed class ModMenuWindow : IDisposable
         _items.Clear();
         foreach (var mod in _mods)
         {
-            var captured = mod;
             // A mod with 4 settings is listed as "Name  (4)"; mods with none get no suffix.
             var suffix = mod.SettingCount > 0 ? $"  ({mod.SettingCount})" : "";
             // Clicking an item selects its mod, updates every highlight and rebuilds the settings
             // pane.
-            _items.Add(new ModListItem(_modList, captured, captured.Name + suffix, () =>
+            _items.Add(new ModListItem(_modList, mod, mod.Name + suffix, () =>
             {
-                _selected = captured;
+                _selected = mod;
                 RefreshSelection();
                 ShowSettings();
             }));
@@ -441,7 +440,7 @@ public sealed class ModMenuWindow : IDisposable
                 // Kinds without a dedicated control get read-only text: the current value followed
                 // by the type name.
                 var info = UiBuilder.AddLabel(row.Value, "Value", editor.Display() + "  (" + editor.TypeName + ")",
-                    GameStyle.TextMuted, positioning: TextAlignmentOptions.MidlineRight).rectTransform;
+                    GameStyle.TextMuted, alignment: TextAlignmentOptions.MidlineRight).rectTransform;
                 info.anchorMin = Vector2.zero;
                 info.anchorMax = Vector2.one;
                 info.offsetMin = Vector2.zero;

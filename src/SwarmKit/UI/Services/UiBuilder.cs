@@ -54,7 +54,7 @@ namespace SwarmKit.UI.Services
 
         /// <summary>Libellé dans la police du jeu ; il ne capte pas les clics.</summary>
         public static TextMeshProUGUI AddLabel(Transform parent, string name, string text, Color color,
-            float size = GameStyle.FontSize, TextAlignmentOptions positioning = TextAlignmentOptions.MidlineLeft)
+            float size = GameStyle.FontSize, TextAlignmentOptions alignment = TextAlignmentOptions.MidlineLeft)
         {
             TextMeshProUGUI label = CreateChild(parent, name).AddComponent<TextMeshProUGUI>();
             TMP_FontAsset font = GameStyle.Font;
@@ -65,7 +65,7 @@ namespace SwarmKit.UI.Services
             label.text = text;
             label.color = color;
             label.fontSize = size;
-            label.alignment = positioning;
+            label.alignment = alignment;
             label.raycastTarget = false;
             return label;
         }

@@ -162,7 +162,7 @@ namespace SwarmKit.UI.Services
             slider.maxValue = max;
             slider.wholeNumbers = whole;
 
-            TextMeshProUGUI text = UiBuilder.AddLabel(parent, "Text", "", GameStyle.Text, positioning: TextAlignmentOptions.MidlineRight);
+            TextMeshProUGUI text = UiBuilder.AddLabel(parent, "Text", "", GameStyle.Text, alignment: TextAlignmentOptions.MidlineRight);
             Fill(text, 0.72f, 1f);
             slider.onValueChanged.AddListener(value => set(value));
             Action refresh = () =>
@@ -195,7 +195,7 @@ namespace SwarmKit.UI.Services
             string previousText, string nextText)
         {
             Fill(Button(parent, previousText, previous), 0f, 0.15f);
-            TextMeshProUGUI text = UiBuilder.AddLabel(parent, "Value", "", GameStyle.Text, positioning: TextAlignmentOptions.Center);
+            TextMeshProUGUI text = UiBuilder.AddLabel(parent, "Value", "", GameStyle.Text, alignment: TextAlignmentOptions.Center);
             Fill(text, 0.15f, 0.85f);
             Fill(Button(parent, nextText, next), 0.85f, 1f);
             Action refresh = () => text.text = display();
