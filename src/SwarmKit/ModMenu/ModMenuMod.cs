@@ -28,9 +28,9 @@ namespace SwarmKit.ModMenu
 
         protected override void OnModInitialize()
         {
-            MelonPreferences_Category prefs = _category = MelonPreferences.CreateCategory("SwarmKit_ModMenu", "Écran Mods");
-            _openWithKey = prefs.CreateEntry("OpenWithF9", true, description: "Ouvrir l'écran Mods avec la touche F9, en plus du bouton.");
-            _alwaysVisible = prefs.CreateEntry("ButtonAlwaysVisible", false, description: "Afficher le bouton « Mods » en permanence. Par défaut il n'apparaît qu'avec le menu principal.");
+            _category = MelonPreferences.CreateCategory("SwarmKit_ModMenu", "Écran Mods");
+            _openWithKey = _category.CreateEntry("OpenWithF9", true, description: "Ouvrir l'écran Mods avec la touche F9, en plus du bouton.");
+            _alwaysVisible = _category.CreateEntry("ButtonAlwaysVisible", false, description: "Afficher le bouton « Mods » en permanence. Par défaut il n'apparaît qu'avec le menu principal.");
             LoggerInstance.Msg("Écran Mods chargé — bouton en bas à droite, ou F9.");
         }
 

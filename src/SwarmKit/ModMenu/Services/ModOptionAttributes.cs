@@ -15,7 +15,6 @@ using System.Linq;
 using System.Reflection;
 using MelonLoader;
 using SwarmKit.Services;
-using Log = SwarmKit.Services.SwarmKitLog;
 
 namespace SwarmKit.ModMenu.Services
 {
@@ -176,7 +175,7 @@ namespace SwarmKit.ModMenu.Services
             }
             catch (Exception ex)
             {
-                Log.Debug($"Lecture des exclusions de {enumType.Name} : {ex.Message}");
+                SwarmKitLog.Debug($"Lecture des exclusions de {enumType.Name} : {ex.Message}");
                 return false;
             }
         }
@@ -333,7 +332,7 @@ namespace SwarmKit.ModMenu.Services
             }
             catch (Exception ex)
             {
-                Log.Debug($"Types de {assembly.GetName().Name} : {ex.Message}");
+                SwarmKitLog.Debug($"Types de {assembly.GetName().Name} : {ex.Message}");
                 return Array.Empty<Type>();
             }
         }
@@ -348,7 +347,7 @@ namespace SwarmKit.ModMenu.Services
             }
             catch (Exception ex)
             {
-                Log.Error("Énumération des mods", ex);
+                SwarmKitLog.Error("Énumération des mods", ex);
                 return Array.Empty<MelonBase>();
             }
         }

@@ -24,7 +24,7 @@ namespace SwarmKit.ModMenu.Services
     public sealed class PreferenceEditor
     {
         private readonly MelonPreferences_Entry _entry;
-        private readonly System.Type _type;
+        private readonly Type _type;
         /// <summary>
         /// Allowed text values; a non-empty list makes the entry a Choice editor, ahead of the key,
         /// enum and number kinds.
@@ -291,13 +291,13 @@ namespace SwarmKit.ModMenu.Services
         }
 
         /// <summary>Vrai pour les types numeriques simples.</summary>
-        private static bool IsNumeric(System.Type type)
+        private static bool IsNumeric(Type type)
             => type == typeof(int) || type == typeof(long) || type == typeof(short) || type == typeof(byte)
             || type == typeof(sbyte) || type == typeof(uint) || type == typeof(ulong) || type == typeof(ushort)
             || type == typeof(float) || type == typeof(double) || type == typeof(decimal);
 
         /// <summary>Nature d'editeur correspondant a un type et a ses indications eventuelles.</summary>
-        private static EditorKind Classify(System.Type type, MelonPreferences_Entry entry, string[]? choices, bool ranged)
+        private static EditorKind Classify(Type type, MelonPreferences_Entry entry, string[]? choices, bool ranged)
         {
             // Order matters: bool comes first, then a non-empty choice list wins over the key,
             // enum and number kinds.
@@ -314,7 +314,7 @@ namespace SwarmKit.ModMenu.Services
         }
 
         /// <summary>Vrai pour un texte dont le nom suggere une touche et dont la valeur en est une (format Enum.ToString).</summary>
-        private static bool LooksLikeKeyText(System.Type type, MelonPreferences_Entry entry)
+        private static bool LooksLikeKeyText(Type type, MelonPreferences_Entry entry)
         {
             if (type != typeof(string)) return false;
             // The identifier must contain Key, Touche or Bind, in any case, before the value is
@@ -329,7 +329,7 @@ namespace SwarmKit.ModMenu.Services
         }
 
         /// <summary>Type du parametre, quel que soit le mode de stockage.</summary>
-        private static System.Type SafeType(MelonPreferences_Entry entry)
+        private static Type SafeType(MelonPreferences_Entry entry)
         {
             // Prefers the type MelonLoader reports, then the runtime type of the current value,
             // with object as the last resort.
